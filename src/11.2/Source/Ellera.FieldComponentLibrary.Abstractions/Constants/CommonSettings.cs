@@ -1,0 +1,6 @@
+namespace Ellera.FieldComponentLibrary.Abstractions.Constants;
+
+public static class CommonSettings
+{
+  public const string ProgramDataRootFolder = "Best Practice Cloud\\Connector";
+}
