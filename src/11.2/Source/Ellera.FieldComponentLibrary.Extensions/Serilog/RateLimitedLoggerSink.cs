@@ -61,9 +61,9 @@ public class RateLimitedLoggerSink : ILogEventSink, IDisposable
         return (logEvent, updatedLogTimestamps, updatedNowTime);
       });
 
-    if (_logEventBuffer.TryGetValue(hashCode, out var logEventTuple))
+    if (_logEventBuffer.TryGetValue(hashCode, out var logState))
     {
-      if (logEventTuple.LogTimestamps.Count < _logRateMaxLimit)
+      if (logState.LogTimestamps.Count < _logRateMaxLimit)
       {
         _innerSink.Emit(logEvent);
       }
